@@ -1,0 +1,14 @@
+using RocketApp.Attributes;
+using Caliburn.Micro;
+using RocketApp.Interfaces;
+
+namespace MainApp.ViewModels
+{
+    /// <summary>
+    /// Placeholder screen for when no supported volumes exist; all of its content comes from the
+    /// view.
+    /// </summary>
+    class NoDrivesViewModel : Screen
+    {
+    }
+}
