@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using RocketApp.Attributes;
-using RocketApp.Interfaces;
 using StorageInfo;
 using IXDEFEN.Shell;
 using IXDEFEN.Helpers;

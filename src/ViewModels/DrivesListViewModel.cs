@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using RocketApp.Attributes;
 using Caliburn.Micro;
-using RocketApp.Interfaces;
 using StorageInfo;
 using MainApp.Library;
 using MainApp.Messages;

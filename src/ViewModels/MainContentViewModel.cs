@@ -4,7 +4,6 @@ using MainApp.Library;
 using MainApp.Messages;
 using IxdefenLicense;
 using RocketApp.Attributes;
-using RocketApp.Interfaces;
 using StorageInfo;
 using System;
 using System.ComponentModel;

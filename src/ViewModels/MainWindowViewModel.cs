@@ -9,7 +9,6 @@ using MainApp.Library;
 using MainApp.Messages;
 using IxdefenLicense;
 using RocketApp.Attributes;
-using RocketApp.Interfaces;
 using StorageInfo;
 
 namespace MainApp.ViewModels

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Caliburn.Micro;
 using RocketApp.Attributes;
-using RocketApp.Interfaces;
 using MainApp.Library;
 using MainApp.Messages;
 using System;

@@ -1,6 +1,5 @@
 using RocketApp.Attributes;
 using Caliburn.Micro;
-using RocketApp.Interfaces;
 
 namespace MainApp.ViewModels
 {

@@ -1,0 +1,8 @@
+namespace MainApp.Library.Native
+{
+    enum RAID_STYLE
+    {
+        SoftRAID,
+        AppleRAID,
+    }
+}

@@ -1,0 +1,17 @@
+using StorageInfo;
+
+namespace MainApp.Messages
+{
+    /// <summary>
+    /// A volume has departed.
+    /// </summary>
+    class VolumeRemovedMessage
+    {
+        public VolumeRemovedMessage(IVolumeInfo volumeInfo)
+        {
+            this.VolumeInfo = volumeInfo;
+        }
+
+        public IVolumeInfo VolumeInfo { get; }
+    }
+}
