@@ -23,6 +23,7 @@ namespace MainApp.ViewModels
         IWindowManager _windowManager;
         IEventAggregator _eventAggregator;
         VolumeInfosService _driveInfosService;
+        LicenseService _licenseService;
         private DispatcherTimer _expiringLicenseUpdateTimer;
         private bool _anyDrives;
         private string _licenseText;
@@ -34,6 +35,7 @@ namespace MainApp.ViewModels
             _windowManager = windowManager;
             _eventAggregator = eventAggregator;
             _driveInfosService = driveInfosService;
+            _licenseService = licenseService;
             // Captured once; state changes arrive as messages, and this object is never replaced.
             this.License = licenseService.License;
             this.UpdateLicenseInfo();
@@ -114,6 +116,14 @@ namespace MainApp.ViewModels
         {
             this.UpdateLicenseInfo();
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// Clicking the licence line opens the activation wizard.
+        /// </summary>
+        public void ShowLicenseWizard()
+        {
+            _licenseService.ShowLicenseWizard();
         }
 
         public bool IsLicenseActive
