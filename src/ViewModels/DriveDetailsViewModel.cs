@@ -360,7 +360,7 @@ namespace MainApp.ViewModels
                 NativeMethods.GetWindowThreadProcessId(hwnd, out windowProcessID);
                 if (windowProcessID == mountingProcessID)
                 {
-                    const uint WM_CLOSE = 0x0012;
+                    const uint WM_CLOSE = 0x0010;
                     NativeMethods.PostMessage(hwnd, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
                     return false; // stop enumerating
                 }

@@ -44,11 +44,7 @@ namespace MainApp.ViewModels
             get { return _selectedDrive; }
             set
             {
-                // Null is ignored, so clearing the bound selection keeps the last details pane.
-                // The conditional below therefore always builds a DriveDetailsViewModel.
-                if (value == null)
-                    return;
-                
+                // Clearing the selection shows the count of Mac disks instead of a drive's details.
                 this.Set(ref _selectedDrive, value);
                 this.DetailsContent = (this.SelectedDrive != null) ? (Screen)new DriveDetailsViewModel(_windowManager, _eventAggregator, this.SelectedDrive.VolumeInfo) : new NoDrivesSelectedViewModel(_eventAggregator, _driveInfosService);
             }
