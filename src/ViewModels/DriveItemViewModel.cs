@@ -15,6 +15,7 @@ namespace MainApp.ViewModels
     /// </summary>
     class DriveItemViewModel : PropertyChangedBase, IHandle<DriveLabelChanged>
     {
+        private readonly SHFileInfo _shellInfo;
         private string _name;
 
         public DriveItemViewModel(IEventAggregator eventAggregator, IVolumeInfo volumeInfo, GroupViewModel group)
@@ -24,9 +25,8 @@ namespace MainApp.ViewModels
             var mountPoint = volumeInfo.MountPoints.FirstOrDefault();
             if (mountPoint != null)
             {
-                SHFileInfo info = SHFileInfo.ForPath(mountPoint);
-                this.Icon = info.LargeIcon;
-                this.Name = info.DisplayName;
+                _shellInfo = SHFileInfo.ForPath(mountPoint);
+                this.Name = _shellInfo.DisplayName;
             }
             eventAggregator.SubscribeOnUIThread(this);
         }
@@ -35,7 +35,10 @@ namespace MainApp.ViewModels
 
         public GroupViewModel Group { get; }
 
-        public ImageSource Icon { get; }
+        public ImageSource Icon
+        {
+            get { return _shellInfo?.LargeIcon; }
+        }
 
         public string Name
         {
