@@ -2,6 +2,8 @@ using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using MainApp.Library;
 using StorageInfo;
 using Xunit;
@@ -56,6 +58,52 @@ namespace MacDrive.Tests
                 } finally {
                     Chattr("-i", held);
                     File.Delete(held);
+                }
+            }
+        }
+
+        [Fact]
+        public void SkipsAFileThatIsStillBeingWritten()
+        {
+            Directory.CreateDirectory(_folder);
+            var partial = Path.Combine(_folder, "mounted-partial.xml");
+            File.WriteAllText(partial, "<MountedImage Source=\"/images/new.dmg\"");
+            Chattr("+i", partial);
+            using ( var service = new ImagedVolumesService() ) {
+                try {
+                    service.Start();
+                    Assert.Empty(service.ImagedVolumes);
+                } finally {
+                    Chattr("-i", partial);
+                    File.Delete(partial);
+                }
+            }
+        }
+
+        [Fact]
+        public async Task WaitsWhileTheMounterHoldsItsMutex()
+        {
+            var mounterHolds = new ManualResetEventSlim();
+            var mounterDone = new ManualResetEventSlim();
+            var mounter = new Thread(() => {
+                using ( var mutex = new Mutex(false, "Global\\macdrive.dmgmounter.mount") ) {
+                    mutex.WaitOne();
+                    mounterHolds.Set();
+                    mounterDone.Wait();
+                    mutex.ReleaseMutex();
+                }
+            });
+            mounter.IsBackground = true;
+            mounter.Start();
+            Assert.True(mounterHolds.Wait(10000));
+            using ( var service = new ImagedVolumesService() ) {
+                try {
+                    var start = Task.Run(() => service.Start());
+                    Assert.NotSame(start, await Task.WhenAny(start, Task.Delay(500)));
+                    mounterDone.Set();
+                    Assert.Same(start, await Task.WhenAny(start, Task.Delay(10000)));
+                } finally {
+                    mounterDone.Set();
                 }
             }
         }

@@ -30,7 +30,32 @@ namespace MainApp.Library
 
         IDisposable AcquireMutex()
         {
-            return new System.Threading.Mutex(initiallyOwned: true, "Global\\macdrive.dmgmounter.mount");
+            var mutex = new System.Threading.Mutex(initiallyOwned: false, "Global\\macdrive.dmgmounter.mount");
+            try {
+                mutex.WaitOne();
+            } catch ( System.Threading.AbandonedMutexException ) {
+                // Its last owner ended without releasing it; this thread owns it now.
+            }
+            return new MutexOwnership(mutex);
+        }
+
+        /// <summary>
+        /// Releases the mutex on the thread that acquired it, then closes it.
+        /// </summary>
+        sealed class MutexOwnership : Disposable
+        {
+            readonly System.Threading.Mutex _mutex;
+
+            public MutexOwnership(System.Threading.Mutex mutex)
+            {
+                _mutex = mutex;
+            }
+
+            protected override void Dispose(bool disposing)
+            {
+                _mutex.ReleaseMutex();
+                _mutex.Dispose();
+            }
         }
 
         public void Start()
@@ -74,11 +99,19 @@ namespace MainApp.Library
                     }
                 } catch { }
 
-                // FileShare.Delete lets the file be deleted while it is being read here.
-                using ( var documentStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete) ) {
-                    var document = XDocument.Load(documentStream);
-                    yield return new ImagedVolumeInfo(document);
+                // FileShare.Delete lets the file be deleted while it is being read here. A file that
+                // can't be opened or read yet, because it is still being written, is skipped until
+                // the next scan.
+                ImagedVolumeInfo volume;
+                try {
+                    using ( var documentStream = new FileStream(filePath, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete) ) {
+                        var document = XDocument.Load(documentStream);
+                        volume = new ImagedVolumeInfo(document);
+                    }
+                } catch {
+                    continue;
                 }
+                yield return volume;
             }
         }
 
