@@ -75,10 +75,12 @@ namespace MainApp.ViewModels
             base.OnViewLoaded(view);
             this.UpdateCurrentVolumeAndSnapshot();
             // Size and file counts go stale as files change, so they are refreshed every five
-            // minutes. A new timer is created on each view load.
+            // minutes. A new timer is created on each view load; it runs only while that view is loaded.
             var timer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(5) };
             timer.Tick += (sender, e) => { this.UpdateSizeInfoAsync(); };
             timer.Start();
+            ((System.Windows.FrameworkElement)view).Unloaded += (sender, e) => { timer.Stop(); };
+            ((System.Windows.FrameworkElement)view).Loaded += (sender, e) => { timer.Start(); };
         }
 
         private void UpdateCurrentVolumeAndSnapshot()
