@@ -92,13 +92,12 @@ namespace MainApp.ViewModels
         {
             return Task.Run(() =>
             {
-                // Holds the previous AnyDrives value.
-                var noDrives = this.AnyDrives;
+                var previousAnyDrives = this.AnyDrives;
                 var newAnyDrives = _driveInfosService.SupportedVolumes.Any();
                 // The screen is replaced only when drives go from none to some or back. Otherwise
                 // the existing list handles arrivals and removals itself. The first call always
                 // builds a screen, because Contents is null.
-                if (this.Contents != null && noDrives == newAnyDrives)
+                if (this.Contents != null && previousAnyDrives == newAnyDrives)
                     return;
 
                 this.AnyDrives = newAnyDrives;
