@@ -57,7 +57,7 @@ namespace MainApp.ViewModels
         {
             base.OnViewAttached(view, context);
             // Runs before the first-run flag is cleared and saved below.
-            this.ShowIntroIf();
+            this.ShowIntroIfNeeded();
             if (Properties.Settings.Default.IsFirstRun)
             {
                 Properties.Settings.Default.IsFirstRun = false;
@@ -73,7 +73,7 @@ namespace MainApp.ViewModels
             private set { this.Set(ref _currentLogo, value); }
         }
 
-        private void ShowIntroIf()
+        private void ShowIntroIfNeeded()
         {
             if (IntroWindowHelper.ShouldShowAutomatically)
             {
