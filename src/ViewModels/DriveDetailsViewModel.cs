@@ -14,7 +14,6 @@ using MainApp.Library;
 using MainApp.Library.Native;
 using MainApp.Messages;
 using MainApp.Modules.MountSelector.ViewModels;
-using MainApp.ViewModels;
 
 namespace MainApp.ViewModels
 {
@@ -118,7 +117,7 @@ namespace MainApp.ViewModels
         {
             // Runs on a pool thread. Caliburn.Micro raises the change notifications from Set on
             // the UI thread.
-            var driveTask = Task.Run(() =>
+            Task.Run(() =>
             {
                 // A volume without a mount point gets no icon, name or format; they stay null.
                 var mountPoint = _volumeInfo.MountPoints.FirstOrDefault();
@@ -157,7 +156,7 @@ namespace MainApp.ViewModels
             });
 
             // Runs alongside the drive task; neither task is awaited.
-            var sizeTask = this.UpdateSizeInfoAsync();
+            this.UpdateSizeInfoAsync();
         }
 
         private Task UpdateSizeInfoAsync()
