@@ -89,20 +89,18 @@ namespace MainApp.Library
             switch ( msg ) {
                 case (int) _shellMessageNumber: {
                         var notificationCode = lParam.ToInt32();
-                        IntPtr extraDataPtr = IntPtr.Zero;
-                        SHCNE shellEvent = 0;
 
-                        var notificationInfoLockHandle = NativeMethods.SHChangeNotification_Lock(wParam, notificationCode, out extraDataPtr, out shellEvent);
+                        var notificationInfoLockHandle = NativeMethods.SHChangeNotification_Lock(wParam, notificationCode, out IntPtr extraDataPtr, out SHCNE shellEvent);
 
                         if ( notificationInfoLockHandle != IntPtr.Zero ) {
                             try {
                                 // extraDataPtr points to an array of PIDLs. The first entry is the
                                 // item the event is about.
-                                var primaryIntPtr = Marshal.ReadIntPtr(extraDataPtr);
+                                var primaryIdList = Marshal.ReadIntPtr(extraDataPtr);
 
                                 var pathBuilder = new StringBuilder(MAX_PATH);
 
-                                if ( NativeMethods.SHGetPathFromIDListEx(primaryIntPtr, pathBuilder, pathBuilder.Capacity, out int driveNumber) ) {
+                                if ( NativeMethods.SHGetPathFromIDListEx(primaryIdList, pathBuilder, pathBuilder.Capacity, out _) ) {
                                     if ( shellEvent.HasFlag(SHCNE.RENAMEFOLDER) || shellEvent.HasFlag(SHCNE.MEDIAINSERTED) ) {
                                         // Publishes two seconds later from a pool thread. The path
                                         // string is captured, so the buffer is not reused.
