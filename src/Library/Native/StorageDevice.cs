@@ -8,10 +8,10 @@ namespace MainApp.Library.Native
     {
         public static STORAGE_DEVICE_DESCRIPTOR GetDeviceDescriptor(string FilePath)
         {
-            using ( var resultsFile = QueryProperty(FilePath, STORAGE_PROPERTY_ID.StorageDeviceProperty) ) {
+            using ( var resultsBuffer = QueryProperty(FilePath, STORAGE_PROPERTY_ID.StorageDeviceProperty) ) {
                 // Only the fixed fields are usable once the buffer is freed. String offsets in the
                 // descriptor pointed into that buffer.
-                return resultsFile.PtrToStructure<STORAGE_DEVICE_DESCRIPTOR>();
+                return resultsBuffer.PtrToStructure<STORAGE_DEVICE_DESCRIPTOR>();
             }
         }
 
@@ -27,26 +27,26 @@ namespace MainApp.Library.Native
                     QueryType = STORAGE_QUERY_TYPE.PropertyStandardQuery
                 };
 
-                using ( var queryFile = HGlobal.Alloc(Marshal.SizeOf(typeof(STORAGE_PROPERTY_QUERY))) ) {
-                    queryFile.StructureToPtr(query);
+                using ( var queryBuffer = HGlobal.Alloc(Marshal.SizeOf(typeof(STORAGE_PROPERTY_QUERY))) ) {
+                    queryBuffer.StructureToPtr(query);
 
                     int resultsSize;
 
-                    using ( var headerFile = HGlobal.Alloc(Marshal.SizeOf(typeof(STORAGE_DESCRIPTOR_HEADER))) ) {
-                        volumeFile.DeviceIoControl(IXDEFEN.FSCTL.STORAGE_QUERY_PROPERTY, queryFile, headerFile);
-                        resultsSize = (int) headerFile.PtrToStructure<STORAGE_DESCRIPTOR_HEADER>().Size;
+                    using ( var headerBuffer = HGlobal.Alloc(Marshal.SizeOf(typeof(STORAGE_DESCRIPTOR_HEADER))) ) {
+                        volumeFile.DeviceIoControl(IXDEFEN.FSCTL.STORAGE_QUERY_PROPERTY, queryBuffer, headerBuffer);
+                        resultsSize = (int) headerBuffer.PtrToStructure<STORAGE_DESCRIPTOR_HEADER>().Size;
                     }
 
                     // On success the buffer goes to the caller. On failure it is freed before the
                     // exception is rethrown.
-                    var resultsFile = HGlobal.Alloc(resultsSize);
+                    var resultsBuffer = HGlobal.Alloc(resultsSize);
                     try {
-                        volumeFile.DeviceIoControl(IXDEFEN.FSCTL.STORAGE_QUERY_PROPERTY, queryFile, resultsFile);
+                        volumeFile.DeviceIoControl(IXDEFEN.FSCTL.STORAGE_QUERY_PROPERTY, queryBuffer, resultsBuffer);
 
-                        return resultsFile;
+                        return resultsBuffer;
 
                     } catch {
-                        resultsFile.Dispose();
+                        resultsBuffer.Dispose();
                         throw;
                     }
                 }
