@@ -1,8 +1,3 @@
-using IOCTL = IXDEFEN.NativeIO.Ioctl;
-
-using METHOD_ = IXDEFEN.NativeIO.METHOD;
-using FILE_  = IXDEFEN.NativeIO.FILE;
-
 using IXDEFEN.NativeIO;
 using System;
 using System.Runtime.InteropServices;
@@ -13,11 +8,11 @@ namespace MainApp.Library
 {
     internal static class RAIDVolume
     {
-        static readonly int IOCTL_STORAGE_QUERY_PROPERTY = IXDEFEN.NativeIO.Ioctl.CTL_CODE(
-            IXDEFEN.NativeIO.FILE_DEVICE.MASS_STORAGE,
+        static readonly int IOCTL_STORAGE_QUERY_PROPERTY = Ioctl.CTL_CODE(
+            FILE_DEVICE.MASS_STORAGE,
             0x500,
-            METHOD_.BUFFERED,
-            FILE_.ANY_ACCESS);
+            METHOD.BUFFERED,
+            FILE.ANY_ACCESS);
 
         /// <summary>
         /// Returns null when the drive is neither style. Failures to open the device or query it
