@@ -74,13 +74,11 @@ namespace MainApp.Library
                 _tempFolderWatcher.Deleted += TempFolderWatcher_Changed;
                 _tempFolderWatcher.EnableRaisingEvents = true;
 
-                {
-                    // The initial scan runs after the watcher is enabled, so a file created in
-                    // between is not missed. Duplicates are harmless because every add goes
-                    // through HashSet.Add, which relies on ImagedVolumeInfo equality.
-                    foreach ( var volume in GetCurrentImagedVolumes() ) {
-                        OnImagedVolumeAdded(volume);
-                    }
+                // The initial scan runs after the watcher is enabled, so a file created in
+                // between is not missed. Duplicates are harmless because every add goes
+                // through HashSet.Add, which relies on ImagedVolumeInfo equality.
+                foreach ( var volume in GetCurrentImagedVolumes() ) {
+                    OnImagedVolumeAdded(volume);
                 }
             }
         }
